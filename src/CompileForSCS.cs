@@ -190,6 +190,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                     return;
             }
 
+            // A table typed DELETEID is skipped when read and so has no parts to compile.
+            if (!string.IsNullOrWhiteSpace(tableEnt.TableType) && tableEnt.TableType.ToUpper().Trim() == SCSTableReader._DeleteId) return;
+
             CompileForTableEntitySeem<TableEntityBase> compileForTableEntitySeem = new CompileForTableEntitySeem<TableEntityBase>(GetRangeConfigByFindName("Table").RangeFullInfo.Name);
             compileForTableEntitySeem.ClassObject = this.ClassObject;
             compileForTableEntitySeem.VariableList = AllVariables;
