@@ -247,7 +247,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                 List<string> numModelList = new List<string>();
 
                 // With conditions, one part number is built for each condition that has a PN
-                // result, joining base and suffix so they share a single underscore between them,
+                // result, joining base and suffix with the underscores between them trimmed,
                 // e.g. "AB_" + "_12" gives "AB12"; a blank base or suffix adds nothing. Without
                 // conditions, the base part number is used unchanged, even when empty.
                 if(tableEnt.Condition!=null)

@@ -115,7 +115,7 @@ namespace Tests
 
             Assert.Equal(new[] { "1" }, file.GetEntityListFromCache<ConfigableEntity>(config, new Point(3, 5)).Select(p => p.Data["ID"]));
             Assert.Equal(new[] { "2" }, file.GetEntityListFromCache<ConfigableEntity>(config, new Point(4, 7)).Select(p => p.Data["ID"]));
-            Assert.Equal(2, file.GetEntityListFromCache<ConfigableEntity>(config, new Point(1, 7)).Count);
+            Assert.Empty(file.GetEntityListFromCache<ConfigableEntity>(config, new Point(3, 4)));
             Assert.Empty(file.GetEntityListFromCache<ConfigableEntity>(null));
         }
     }

@@ -20,9 +20,13 @@ namespace Tests
             string file = Path.GetTempFileName();
             entity.Serialize(file);
             SCSEntity loaded = entity.Deserialize(file);
+            string saved = File.ReadAllText(file);
+            loaded.Serialize(file);
+            string savedAgain = File.ReadAllText(file);
             File.Delete(file);
 
             Assert.NotSame(entity, loaded);
+            Assert.Equal(saved, savedAgain);
             Assert.Equal(Compile(entity), Compile(loaded));
         }
     }
