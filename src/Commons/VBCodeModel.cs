@@ -61,6 +61,17 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
 
         public VBCompoundStatement Else { get; set; }
 
+        /// <summary>
+        /// The If of a chain: branch itself when there is none yet, else first with branch as its next ElseIf.
+        /// </summary>
+        public static VBIf AddBranch(VBIf first, VBIf branch)
+        {
+            if (first == null)
+                return branch;
+            first.ElseIfList.Add(branch);
+            return first;
+        }
+
         public override void GenCode(StringBuilder code, int level)
         {
             AppendLine(code, level, "If " + LogicExpression + " Then");

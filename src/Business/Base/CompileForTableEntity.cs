@@ -102,11 +102,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.Base
                 {
                     VBIf branch = new VBIf() { LogicExpression = new VBLogicTextFactor(condition.Condition) };
                     result.AddBranch(branch, condition);
-                    if (vbIf == null)
-                        fun.AddStatement(vbIf = branch);
-                    else
-                        vbIf.ElseIfList.Add(branch);
+                    vbIf = VBIf.AddBranch(vbIf, branch);
                 }
+                fun.AddStatement(vbIf);
             }
             return result;
         }
@@ -195,10 +193,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.Base
                 result.Add(key, fun);
                 VBIf branch = new VBIf() { LogicExpression = new VBLogicTextFactor(new VBBomItem().Name + ".PN = " + VBCodeGenMisc.StringLiteral(key)) };
                 branch.AddStatement(fun.GenCallStatement());
-                if (vbIf == null)
-                    vbIf = branch;
-                else
-                    vbIf.ElseIfList.Add(branch);
+                vbIf = VBIf.AddBranch(vbIf, branch);
             }
             if (vbIf != null)
             {

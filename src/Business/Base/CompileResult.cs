@@ -69,10 +69,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.Base
                 VBIf branch = new VBIf() { LogicExpression = new VBLogicTextFactor(condition.Condition) };
                 ResultDealer.Data = condition;
                 ResultDealer.GenResultCode(branch, false);
-                if (vbIf == null)
-                    vbIf = branch;
-                else
-                    vbIf.ElseIfList.Add(branch);
+                vbIf = VBIf.AddBranch(vbIf, branch);
             }
             vbIf.Else = new VBCompoundStatement();
             ResultDealer.GenAllConditionFalseCode(vbIf.Else);

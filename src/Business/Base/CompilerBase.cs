@@ -96,11 +96,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.Base
                     string x = GetField(row, "XPara");
                     VBIf branch = new VBIf() { LogicExpression = new VBLogicTextFactor(string.Format("{0} >= {1} AndAlso {0} < {2}", x, GetField(row, "Min"), GetField(row, "Max"))) };
                     branch.AddStatement(new VBStatementConst(VBCodeGenMisc.Assigment(table.Key, GetField(row, "Value"))));
-                    if (vbIf == null)
-                        fun.AddStatement(vbIf = branch);
-                    else
-                        vbIf.ElseIfList.Add(branch);
+                    vbIf = VBIf.AddBranch(vbIf, branch);
                 }
+                fun.AddStatement(vbIf);
             }
             return fun;
         }
