@@ -332,7 +332,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                         // table.
                         subTable.Data.Add("ID", table.Data["ID"]);
                     }
-                    if (!subTable.Data.ContainsKey("Remark"))
+                    if (!subTable.Data.ContainsKey("Remark") && table.Data.ContainsKey("Remark"))
                     {
                         subTable.Data.Add("Remark", table.Data["Remark"]);
                     }

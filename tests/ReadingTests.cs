@@ -57,6 +57,12 @@ namespace Tests
             // The setting table's name is joined with its owner's once, however often the file is read.
             new SCSEntity().ReadSheetInfo();
             Assert.Equal("PartInfo_PartSetting", FileData.Instance.RangeConfigInfoCollections["PartSetting"].RangeFullInfo.Name);
+
+            // A sub table inherits no Remark from a group that has none.
+            Sample.LoadWith("Table", "\tfasteners\t", "\t\t");
+            entity = new SCSEntity();
+            entity.ReadSheetInfo();
+            Assert.False(entity.TableEntityList[3].SubEntityList[1].Data.ContainsKey("Remark"));
         }
 
         [Fact]
