@@ -193,8 +193,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
             VBFunction funRunCalculationODS = VBFunctionLibrary.GetDelegateRanCalculationODS();
             VBDictionaryVariable vbDicInputPara = VBFunctionLibrary.GetInputParamDic();
             // The generated line is Dim dic = call(sheet number literal, input parameter
-            // dictionary); the cast expects GenCallStatement to return a VBStatementConst.
-            VBStatementConst stmt = funRunCalculationODS.GenCallStatement(new string[] { VBCodeGenMisc.StringLiteral(CalculationODSNo), vbDicInputPara.Name }) as VBStatementConst;
+            // dictionary).
+            VBStatementConst stmt = funRunCalculationODS.GenCallStatement(new string[] { VBCodeGenMisc.StringLiteral(CalculationODSNo), vbDicInputPara.Name });
             VBLocalVariablaDeclare dim = new VBLocalVariablaDeclare();
             dim.Data = dic;
             dim.InitialValue = stmt.ConstStmt;

@@ -239,7 +239,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
 
                 //====================先处理PartInfo中的对象====================
                 CompileForLeftMostEntityOfPartInfo<PartInfoBase> comJump = new CompileForLeftMostEntityOfPartInfo<PartInfoBase>(GetRangeConfigByFindName("PartInfo").RangeFullInfo.Name);
-                comJump.BomVariable = new VBBomItem() as VBVariable;
+                comJump.BomVariable = new VBBomItem();
                 comJump.OwnerFunction = funBomBody;
                 comJump.TableTypeDictionary = pResult.TableTypeDictionary;
                 comJump.Compile(f.AssistantInfo);
@@ -280,7 +280,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                     //表示没有条件，只有零件信息的计算表
                     if (f.AssistantInfo.PartDrawingList != null && f.AssistantInfo.PartDrawingList.Count > 0)
                     {
-                        var drawInfo = f.AssistantInfo.PartDrawingList[0] as DrawingInfoBase;
+                        var drawInfo = f.AssistantInfo.PartDrawingList[0];
                         CompileDrawingInfo(drawInfo, drawingRangeName, pResult.PartInfoFunction);
                         CompileBomAssociateRange(drawInfo.DataConfigableRang, funBomBody);
                     }
@@ -299,10 +299,10 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                             ClassObject.AddFucntion(item1.Value);
                             // Drawings are matched to a generated function by the branch key; when
                             // several share a key, only the first is compiled.
-                            var curDrawInfos = f.AssistantInfo.PartDrawingList.Where(p => ifelseGen.IfElseKey.FetchValue(p) as string == item1.Key).ToList();
+                            var curDrawInfos = f.AssistantInfo.PartDrawingList.Where(p => ifelseGen.IfElseKey.FetchValue(p) == item1.Key).ToList();
                             if (curDrawInfos.Count > 0)
                             {
-                                CompileDrawingInfo(curDrawInfos[0] as DrawingInfoBase, drawingRangeName, item1.Value);
+                                CompileDrawingInfo(curDrawInfos[0], drawingRangeName, item1.Value);
                                 CompileBomAssociateRange(curDrawInfos[0].DataConfigableRang,item1.Value);
                             }
                         }

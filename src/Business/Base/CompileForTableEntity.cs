@@ -151,7 +151,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.Base
             FieldName = fieldName;
         }
 
-        public object FetchValue(EntityBase entity)
+        public string FetchValue(EntityBase entity)
         {
             string value;
             return entity.Data.TryGetValue(FieldName, out value) ? value : null;
@@ -185,7 +185,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.Base
             VBIf vbIf = null;
             foreach (T drawing in drawings)
             {
-                string key = IfElseKey.FetchValue(drawing) as string;
+                string key = IfElseKey.FetchValue(drawing);
                 if (key == null || result.ContainsKey(key))
                     continue;
                 VBFunction fun = new VBFunction(string.Format("{0}r{1}to{2}", FunPrefix, drawing.RowRange.X, drawing.RowRange.Y)) { IsSub = true };
