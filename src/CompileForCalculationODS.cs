@@ -49,9 +49,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
             entryFuncTemp.IsSub = true;
             // A range that yields no child Sub adds no call, so an empty list produces an entry
             // Sub with an empty body.
-            foreach (CaluclationODSEntity list in listCalculationODS)
+            foreach (CaluclationODSEntity entity in listCalculationODS)
             {
-                VBFunction temp = GenChildFun(list);
+                VBFunction temp = GenChildFun(entity);
                 if (temp != null)
                     entryFuncTemp.AddStatement(temp.GenCallStatement(new string[0]));
             }

@@ -96,12 +96,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
         /// <returns></returns>
         private VBFunction CompileCalculationODS(List<CaluclationODSEntity> list)
         {
-            CompileForCalculationODS compileFinder = new CompileForCalculationODS(list);
-            compileFinder.VariableList = this.AllVariables;
-            compileFinder.InternalVariable = this.InternalVariables;
+            CompileForCalculationODS compileForCalculationODS = new CompileForCalculationODS(list);
+            compileForCalculationODS.VariableList = this.AllVariables;
+            compileForCalculationODS.InternalVariable = this.InternalVariables;
 
-            compileFinder.Compile(ClassObject);
-            return compileFinder.CreateFormulaFunc;
+            compileForCalculationODS.Compile(ClassObject);
+            return compileForCalculationODS.CreateFormulaFunc;
         }
         /// <summary>
         /// Takes only two sub-functions and skips null ones; Compile uses the base overload with an
@@ -163,9 +163,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                 if (ent.SubEntityList != null && ent.SubEntityList.Count > 0)
                 {
                     //说明当前只是一个分组的
-                    foreach (TableEntityBase sbuEnt in ent.SubEntityList)
+                    foreach (TableEntityBase subEnt in ent.SubEntityList)
                     {
-                        CompileTableEntity(sbuEnt);
+                        CompileTableEntity(subEnt);
                     }
                 }
                 else
@@ -197,17 +197,17 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
             compileForTableEntitySeem.ClassObject = this.ClassObject;
             compileForTableEntitySeem.VariableList = AllVariables;
             compileForTableEntitySeem.OwnerFunct = FunSelectSubPart;
-            TableEntityReturnValueParser<PartInfoBase> f =  new TableEntityReturnValueParser<PartInfoBase>(GetRangeConfigByFindName("PartInfo").RangeFullInfo.Name);
+            TableEntityReturnValueParser<PartInfoBase> resultValueParser =  new TableEntityReturnValueParser<PartInfoBase>(GetRangeConfigByFindName("PartInfo").RangeFullInfo.Name);
 
             // Only the first PartInfo of the entity drives compilation; an empty PartInfoList
             // throws here.
             PartInfoBase partInfo = tableEnt.PartInfoList[0];
-            f.AssistantInfo = partInfo;
-            compileForTableEntitySeem.ResultValueParser = f;
+            resultValueParser.AssistantInfo = partInfo;
+            compileForTableEntitySeem.ResultValueParser = resultValueParser;
             var pResult = compileForTableEntitySeem.Compile(tableEnt);
 
             // Id stays null when the part data has no "ID" key.
-            pResult.Id = f.AssistantInfo.Data.ContainsKey("ID") ? f.AssistantInfo.Data["ID"] : null;
+            pResult.Id = resultValueParser.AssistantInfo.Data.ContainsKey("ID") ? resultValueParser.AssistantInfo.Data["ID"] : null;
             #region 对返回的结果进行处理；第1部分，对PN进行处理，传递参数；
             pResult.GenPNAssginment();
 
@@ -223,12 +223,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                 VBFunction funBomBody = pResult.PartInfoFunction;
                 //原理：1、如果某个函数参数在当前节点的TempParams下有存储，则优先存储上；
                 //      2、如果某个函数参数在当前节点的TempParams下没有存储，取自上一个节点的value；
-                if (!string.IsNullOrEmpty(f.AssistantInfo.ParaTo))
+                if (!string.IsNullOrEmpty(resultValueParser.AssistantInfo.ParaTo))
                 {
                     // ParaTo is split into pairs by "," and ">" (for example "A>B,C>V:D"); a "V:"
                     // prefix is stripped so the remainder is emitted as an expression rather than
                     // the raw text.
-                    var dteTo = SerializationHelper.ParseParaTo(f.AssistantInfo.ParaTo, ",", ">");
+                    var dteTo = SerializationHelper.ParseParaTo(resultValueParser.AssistantInfo.ParaTo, ",", ">");
                     foreach (KeyValuePair<string, string> kv in dteTo)
                     {
                         // Parameters written to TempParams here take priority; parameters not
@@ -238,11 +238,11 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                 }
 
                 //====================先处理PartInfo中的对象====================
-                CompileForLeftMostEntityOfPartInfo<PartInfoBase> comJump = new CompileForLeftMostEntityOfPartInfo<PartInfoBase>(GetRangeConfigByFindName("PartInfo").RangeFullInfo.Name);
-                comJump.BomVariable = new VBBomItem();
-                comJump.OwnerFunction = funBomBody;
-                comJump.TableTypeDictionary = pResult.TableTypeDictionary;
-                comJump.Compile(f.AssistantInfo);
+                CompileForLeftMostEntityOfPartInfo<PartInfoBase> compileForPartInfo = new CompileForLeftMostEntityOfPartInfo<PartInfoBase>(GetRangeConfigByFindName("PartInfo").RangeFullInfo.Name);
+                compileForPartInfo.BomVariable = new VBBomItem();
+                compileForPartInfo.OwnerFunction = funBomBody;
+                compileForPartInfo.TableTypeDictionary = pResult.TableTypeDictionary;
+                compileForPartInfo.Compile(resultValueParser.AssistantInfo);
                 //====================计算当前条件下的PartNumber====================
                 List<string> numModelList = new List<string>();
 
@@ -259,14 +259,14 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                         if (pnResult != null)
                         {
                             string currentPN = pnResult.Value;
-                            if(!string.IsNullOrEmpty(f.AssistantInfo.PartNumber) && !string.IsNullOrEmpty(currentPN))
-                            numModelList.Add(f.AssistantInfo.PartNumber.TrimEnd('_') + currentPN.TrimStart('_'));
+                            if(!string.IsNullOrEmpty(resultValueParser.AssistantInfo.PartNumber) && !string.IsNullOrEmpty(currentPN))
+                            numModelList.Add(resultValueParser.AssistantInfo.PartNumber.TrimEnd('_') + currentPN.TrimStart('_'));
                         }
                     }
                 }
                 else
                 {
-                    numModelList.Add(f.AssistantInfo.PartNumber);
+                    numModelList.Add(resultValueParser.AssistantInfo.PartNumber);
                 }
                 GenDrawingNumber(numModelList, funBomBody);
                 item.GenComputePartNumberCodeSnap(funBomBody);
@@ -278,9 +278,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                 if (pResult.IsNoConditionTable)
                 {
                     //表示没有条件，只有零件信息的计算表
-                    if (f.AssistantInfo.PartDrawingList != null && f.AssistantInfo.PartDrawingList.Count > 0)
+                    if (resultValueParser.AssistantInfo.PartDrawingList != null && resultValueParser.AssistantInfo.PartDrawingList.Count > 0)
                     {
-                        var drawInfo = f.AssistantInfo.PartDrawingList[0];
+                        var drawInfo = resultValueParser.AssistantInfo.PartDrawingList[0];
                         CompileDrawingInfo(drawInfo, drawingRangeName, pResult.PartInfoFunction);
                         CompileBomAssociateRange(drawInfo.DataConfigableRang, funBomBody);
                     }
@@ -291,19 +291,19 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                     // SetDrawingPartInfo, and unmatched cases yield DRAWING_NOT_MATCH.
                     CompileForDrawingEntitySeem<DrawingInfoBase> ifelseGen = new CompileForDrawingEntitySeem<DrawingInfoBase>(drawingRangeName, EnumBomTableComputeResult.DRAWING_NOT_MATCH);
                     ifelseGen.FunPrefix = "SetDrawingPartInfo";
-                    var drawinfos = ifelseGen.Compile(f.AssistantInfo.PartDrawingList, pResult.PartInfoFunction.Body);
+                    var drawinfos = ifelseGen.Compile(resultValueParser.AssistantInfo.PartDrawingList, pResult.PartInfoFunction.Body);
                     if (drawinfos != null)
                     {
-                        foreach (var item1 in drawinfos)
+                        foreach (var drawingFunction in drawinfos)
                         {
-                            ClassObject.AddFucntion(item1.Value);
+                            ClassObject.AddFucntion(drawingFunction.Value);
                             // Drawings are matched to a generated function by the branch key; when
                             // several share a key, only the first is compiled.
-                            var curDrawInfos = f.AssistantInfo.PartDrawingList.Where(p => ifelseGen.IfElseKey.FetchValue(p) == item1.Key).ToList();
+                            var curDrawInfos = resultValueParser.AssistantInfo.PartDrawingList.Where(p => ifelseGen.IfElseKey.FetchValue(p) == drawingFunction.Key).ToList();
                             if (curDrawInfos.Count > 0)
                             {
-                                CompileDrawingInfo(curDrawInfos[0], drawingRangeName, item1.Value);
-                                CompileBomAssociateRange(curDrawInfos[0].DataConfigableRang,item1.Value);
+                                CompileDrawingInfo(curDrawInfos[0], drawingRangeName, drawingFunction.Value);
+                                CompileBomAssociateRange(curDrawInfos[0].DataConfigableRang,drawingFunction.Value);
                             }
                         }
                     }

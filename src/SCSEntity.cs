@@ -251,7 +251,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
 
             // Attach ranges are the non-fixed ranges (IsFix == 0) that point at PartInfo or
             // Drawing. They are matched to each part or drawing through its RowRange.
-            var configPardInfoAttachLists = this.ConfigList.Where(p => { return p.RangeFullInfo.AssociateRange == "PartInfo" && p.RangeFullInfo.IsFix == 0; }).ToList();
+            var configPartInfoAttachLists = this.ConfigList.Where(p => { return p.RangeFullInfo.AssociateRange == "PartInfo" && p.RangeFullInfo.IsFix == 0; }).ToList();
             var configDrawingAttachLists = this.ConfigList.Where(p => { return p.RangeFullInfo.AssociateRange == "Drawing" && p.RangeFullInfo.IsFix == 0; }).ToList();
 
             //处理子部件的关联配置表值
@@ -271,9 +271,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                         part.PartDrawingList = GetEntityListFromCache<DrawingInfoBase>(drawingInfoConfiglist, part.RowRange);
 
                         #region 处理表头附加配置
-                        if (configPardInfoAttachLists != null && configPardInfoAttachLists.Count > 0)
+                        if (configPartInfoAttachLists != null && configPartInfoAttachLists.Count > 0)
                         {
-                            foreach (var config in configPardInfoAttachLists)
+                            foreach (var config in configPartInfoAttachLists)
                             {
                                 //检查附加表是否为设置表，设置表则追加前缀组合表名作为Name
                                 CheckAttachRangeConfig(config, partInfoConfiglist);
@@ -342,9 +342,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
                         part.PartDrawingList = GetEntityListFromCache<DrawingInfoBase>(drawingInfoConfiglist, part.RowRange);
 
                         #region 处理表头附加配置
-                        if (configPardInfoAttachLists != null && configPardInfoAttachLists.Count > 0)
+                        if (configPartInfoAttachLists != null && configPartInfoAttachLists.Count > 0)
                         {
-                            foreach (var config in configPardInfoAttachLists)
+                            foreach (var config in configPartInfoAttachLists)
                             {
                                 //检查附加表是否为设置表，设置表则追加前缀组合表名作为Name
                                 CheckAttachRangeConfig(config, partInfoConfiglist);
