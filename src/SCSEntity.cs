@@ -259,7 +259,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Business.SCS
             {
                 // Tables typed DELETEID are skipped completely, and no parts or drawings are read
                 // for them. The comparison ignores case and surrounding spaces.
-                if (!string.IsNullOrWhiteSpace(table.TableType) && table.TableType.ToUpper().Trim() == "DELETEID") continue;
+                if (!string.IsNullOrWhiteSpace(table.TableType) && table.TableType.ToUpper().Trim() == SCSTableReader._DeleteId) continue;
                 //子表
                 if (table.SubEntityList == null || !table.SubEntityList.Any())
                 {
